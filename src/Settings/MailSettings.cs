@@ -1,0 +1,14 @@
+namespace Api.Settings
+{
+    /// <summary>
+    /// SMTP account and server used to send office mail.
+    /// </summary>
+    public class MailSettings
+    {
+        public string Mail { get; set; }
+        public string DisplayName { get; set; }
+        public string Password { get; set; }
+        public string Host { get; set; }
+        public int Port { get; set; }
+    }
+}
