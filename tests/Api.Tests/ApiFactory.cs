@@ -1,0 +1,46 @@
+using Microsoft.AspNetCore.Mvc.Testing;
+using Newtonsoft.Json.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Net.Http.Json;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace Api.Tests
+{
+    /// <summary>
+    /// Runs the API's own Startup in memory, with src/appsettings.json, and calls it over HTTP.
+    /// All test classes share one instance and run one after another.
+    /// </summary>
+    public class ApiFactory : WebApplicationFactory<Startup>
+    {
+        public async Task<HttpClient> ClienteAsync(string usuario = "admin", string clave = "Admin.2024")
+        {
+            HttpClient cliente = CreateClient();
+            HttpResponseMessage respuesta = await cliente.PostAsJsonAsync("api/Login", new { UserName = usuario, Password = clave });
+            string token = JObject.Parse(await respuesta.Content.ReadAsStringAsync())["token"].ToString();
+            cliente.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
+            return cliente;
+        }
+    }
+
+    [CollectionDefinition("Api")]
+    public class ApiCollection : ICollectionFixture<ApiFactory>
+    {
+    }
+
+    public static class Http
+    {
+        /// <summary>
+        /// Posts the body as JSON, checks for 200 and returns the parsed answer.
+        /// </summary>
+        public static async Task<JObject> PostJsonAsync(this HttpClient cliente, string ruta, object cuerpo = null)
+        {
+            HttpResponseMessage respuesta = await cliente.PostAsJsonAsync(ruta, cuerpo ?? new { });
+            string texto = await respuesta.Content.ReadAsStringAsync();
+            Assert.True(respuesta.StatusCode == HttpStatusCode.OK, ruta + ": " + (int)respuesta.StatusCode + " " + texto);
+            return JObject.Parse(texto);
+        }
+    }
+}
