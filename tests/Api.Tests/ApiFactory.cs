@@ -1,9 +1,11 @@
 using Microsoft.AspNetCore.Mvc.Testing;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Net.Http.Json;
+using System.Text;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -33,11 +35,12 @@ namespace Api.Tests
     public static class Http
     {
         /// <summary>
-        /// Posts the body as JSON, checks for 200 and returns the parsed answer.
+        /// Posts the body (an object or a JToken) as JSON, checks for 200 and returns the parsed answer.
         /// </summary>
         public static async Task<JObject> PostJsonAsync(this HttpClient cliente, string ruta, object cuerpo = null)
         {
-            HttpResponseMessage respuesta = await cliente.PostAsJsonAsync(ruta, cuerpo ?? new { });
+            StringContent contenido = new StringContent(JsonConvert.SerializeObject(cuerpo ?? new { }), Encoding.UTF8, "application/json");
+            HttpResponseMessage respuesta = await cliente.PostAsync(ruta, contenido);
             string texto = await respuesta.Content.ReadAsStringAsync();
             Assert.True(respuesta.StatusCode == HttpStatusCode.OK, ruta + ": " + (int)respuesta.StatusCode + " " + texto);
             return JObject.Parse(texto);
