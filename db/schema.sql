@@ -119,6 +119,95 @@ CREATE TABLE IF NOT EXISTS referidos (
     FOREIGN KEY (capturista) REFERENCES usuarios (id_usuario)
 );
 
+-- Capturas: el registro de cada solicitante. capturista es el usuario que la tomó (NULL: ninguno) y
+-- validador el que la procesó; la sucursal de una captura es la de su capturista.
+-- id_estatus sigue el catálogo estatus: 1 pendiente (toda captura nueva), 3 aprobada.
+CREATE TABLE IF NOT EXISTS capturas (
+    id_captura INT AUTO_INCREMENT PRIMARY KEY,
+    folio VARCHAR(50),
+    nombre VARCHAR(200),
+    cuenta INT,
+    producto_up VARCHAR(100),
+    correo VARCHAR(150),
+    celular VARCHAR(20),
+    telefono_fijo VARCHAR(20),
+    telefono_trabajo VARCHAR(20),
+    fecha_captura DATETIME NOT NULL,
+    costo VARCHAR(50),
+    flag_actividad VARCHAR(50),
+    banco_emisor VARCHAR(100),
+    condicion_tdc_adicional VARCHAR(100),
+    seg_revolvencia VARCHAR(100),
+    saldo INT,
+    propension VARCHAR(50),
+    antiguedad INT,
+    limite_credito INT,
+    incremento INT,
+    adicional INT NOT NULL DEFAULT 0,
+    comentario VARCHAR(500),
+    msi VARCHAR(50),
+    agendado INT NOT NULL DEFAULT 0,
+    id_estatus INT NOT NULL,
+    tipo_base VARCHAR(50),
+    fecha_sanitizacion DATETIME,
+    fecha_capturista DATETIME,
+    capturista INT,
+    -- Datos del solicitante que leen los reportes y que ningún endpoint escribe.
+    nombres VARCHAR(100),
+    apellido_paterno VARCHAR(100),
+    apellido_materno VARCHAR(100),
+    fecha_nacimiento DATE,
+    rfc VARCHAR(13),
+    id_estado_civil INT,
+    id_grado_estudios INT,
+    lugar_nacimiento VARCHAR(100),
+    calle VARCHAR(150),
+    numero_exterior VARCHAR(20),
+    numero_interior VARCHAR(20),
+    colonia VARCHAR(150),
+    id_estados INT,
+    localidad VARCHAR(150),
+    codigo_postal VARCHAR(5),
+    id_bancos INT,
+    referencia_tdc VARCHAR(50),
+    referencia_credito_hipotecario INT NOT NULL DEFAULT 0,
+    referencia_credito_auto INT NOT NULL DEFAULT 0,
+    id_productos INT,
+    referencia VARCHAR(200),
+    ingreso_mensual INT,
+    referencia_dratarel VARCHAR(50),
+    folio_fico VARCHAR(50),
+    pendiente VARCHAR(200),
+    comentarios VARCHAR(500),
+    id_actividad_laboral INT,
+    codigo_postal_laboral VARCHAR(5),
+    dependientes_economicos INT,
+    asistencia INT NOT NULL DEFAULT 0,
+    validador INT,
+    fecha_validador DATETIME,
+    FOREIGN KEY (id_estatus) REFERENCES estatus (id_estatus),
+    FOREIGN KEY (capturista) REFERENCES usuarios (id_usuario),
+    FOREIGN KEY (validador) REFERENCES usuarios (id_usuario),
+    FOREIGN KEY (id_estado_civil) REFERENCES estado_civil (id_estado_civil),
+    FOREIGN KEY (id_grado_estudios) REFERENCES grado_estudios (id_grado_estudios),
+    FOREIGN KEY (id_estados) REFERENCES estados (id_estados),
+    FOREIGN KEY (id_bancos) REFERENCES bancos (id_bancos),
+    FOREIGN KEY (id_productos) REFERENCES productos (id_productos),
+    FOREIGN KEY (id_actividad_laboral) REFERENCES actividades_laborales (id_actividad_laboral)
+);
+
+-- Productos que un usuario (el capturista o el validador) registró para una captura.
+CREATE TABLE IF NOT EXISTS captura_productos (
+    id_captura_productos INT AUTO_INCREMENT PRIMARY KEY,
+    captura INT NOT NULL,
+    usuario INT NOT NULL,
+    producto INT NOT NULL,
+    fecha DATETIME NOT NULL,
+    FOREIGN KEY (captura) REFERENCES capturas (id_captura),
+    FOREIGN KEY (usuario) REFERENCES usuarios (id_usuario),
+    FOREIGN KEY (producto) REFERENCES productos (id_productos)
+);
+
 DELIMITER $$
 
 -- Catálogos
@@ -358,6 +447,211 @@ BEGIN
     WHERE u.id_sucursales = p_id_sucursales
       AND r.fecha_captura BETWEEN p_fecha_inicio AND p_fecha_fin
     ORDER BY r.fecha_captura, r.id_referidos;
+END$$
+
+-- Capturas
+-- Una captura nueva lleva la hora de la inserción, estatus 1 (pendiente) y ningún capturista.
+CREATE OR REPLACE PROCEDURE sp_inserta_captura(
+    IN p_folio VARCHAR(50), IN p_nombre VARCHAR(200), IN p_cuenta INT, IN p_producto_up VARCHAR(100),
+    IN p_correo VARCHAR(150), IN p_celular VARCHAR(20), IN p_telefono_fijo VARCHAR(20),
+    IN p_telefono_trabajo VARCHAR(20), IN p_costo VARCHAR(50), IN p_flag_actividad VARCHAR(50),
+    IN p_banco_emisor VARCHAR(100), IN p_condicion_tdc_adicional VARCHAR(100),
+    IN p_seg_revolvencia VARCHAR(100), IN p_saldo INT, IN p_propension VARCHAR(50), IN p_antiguedad INT,
+    IN p_limite_credito INT, IN p_incremento INT, IN p_tipo_base VARCHAR(50), IN p_fecha_sanitizacion DATETIME)
+BEGIN
+    INSERT INTO capturas (folio, nombre, cuenta, producto_up, correo, celular, telefono_fijo,
+                          telefono_trabajo, fecha_captura, costo, flag_actividad, banco_emisor,
+                          condicion_tdc_adicional, seg_revolvencia, saldo, propension, antiguedad,
+                          limite_credito, incremento, id_estatus, tipo_base, fecha_sanitizacion)
+    VALUES (p_folio, p_nombre, p_cuenta, p_producto_up, p_correo, p_celular, p_telefono_fijo,
+            p_telefono_trabajo, NOW(), p_costo, p_flag_actividad, p_banco_emisor,
+            p_condicion_tdc_adicional, p_seg_revolvencia, p_saldo, p_propension, p_antiguedad,
+            p_limite_credito, p_incremento, 1, p_tipo_base, p_fecha_sanitizacion);
+END$$
+
+-- p_tipo elige el campo con que se compara p_indicador: 1 folio, 2 nombre (contiene el texto),
+-- 3 cuenta, 4 celular; otro valor no encuentra nada. Solo entran las capturas que ningún
+-- capturista ha tomado o que tomó p_capturista.
+CREATE OR REPLACE PROCEDURE sp_obtiene_capturas_capturista(IN p_indicador VARCHAR(200), IN p_tipo INT, IN p_capturista INT)
+BEGIN
+    SELECT c.id_captura, c.folio, c.nombre, c.cuenta, c.producto_up, c.correo, c.celular,
+           c.telefono_fijo, c.telefono_trabajo, c.fecha_captura, c.costo, c.flag_actividad,
+           c.banco_emisor, c.condicion_tdc_adicional, c.seg_revolvencia, c.saldo, c.propension,
+           c.antiguedad, c.limite_credito, c.incremento, c.adicional, c.comentario, c.msi,
+           c.agendado, c.id_estatus, c.tipo_base, c.fecha_sanitizacion, c.fecha_capturista,
+           c.capturista, CONCAT_WS(' ', u.nombre, u.apellido_paterno, u.apellido_materno) AS nombre_capturista
+    FROM capturas c
+    LEFT JOIN usuarios u ON u.id_usuario = c.capturista
+    WHERE (c.capturista IS NULL OR c.capturista = p_capturista)
+      AND CASE p_tipo
+              WHEN 1 THEN c.folio = p_indicador
+              WHEN 2 THEN c.nombre LIKE CONCAT('%', p_indicador, '%')
+              WHEN 3 THEN CAST(c.cuenta AS CHAR) = p_indicador
+              WHEN 4 THEN c.celular = p_indicador
+              ELSE FALSE
+          END
+    ORDER BY c.id_captura;
+END$$
+
+-- Escribe todos los campos de la captura; p_capturista = 0 la deja sin capturista.
+CREATE OR REPLACE PROCEDURE sp_actualiza_captura(
+    IN p_id_captura INT, IN p_folio VARCHAR(50), IN p_nombre VARCHAR(200), IN p_cuenta INT,
+    IN p_producto_up VARCHAR(100), IN p_correo VARCHAR(150), IN p_celular VARCHAR(20),
+    IN p_telefono_fijo VARCHAR(20), IN p_telefono_trabajo VARCHAR(20), IN p_costo VARCHAR(50),
+    IN p_flag_actividad VARCHAR(50), IN p_banco_emisor VARCHAR(100),
+    IN p_condicion_tdc_adicional VARCHAR(100), IN p_seg_revolvencia VARCHAR(100), IN p_saldo INT,
+    IN p_propension VARCHAR(50), IN p_antiguedad INT, IN p_limite_credito INT, IN p_incremento INT,
+    IN p_adicional INT, IN p_comentario VARCHAR(500), IN p_msi VARCHAR(50), IN p_agendado INT,
+    IN p_id_estatus INT, IN p_tipo_base VARCHAR(50), IN p_fecha_capturista DATETIME, IN p_capturista INT)
+BEGIN
+    UPDATE capturas
+    SET folio = p_folio, nombre = p_nombre, cuenta = p_cuenta, producto_up = p_producto_up,
+        correo = p_correo, celular = p_celular, telefono_fijo = p_telefono_fijo,
+        telefono_trabajo = p_telefono_trabajo, costo = p_costo, flag_actividad = p_flag_actividad,
+        banco_emisor = p_banco_emisor, condicion_tdc_adicional = p_condicion_tdc_adicional,
+        seg_revolvencia = p_seg_revolvencia, saldo = p_saldo, propension = p_propension,
+        antiguedad = p_antiguedad, limite_credito = p_limite_credito, incremento = p_incremento,
+        adicional = p_adicional, comentario = p_comentario, msi = p_msi, agendado = p_agendado,
+        id_estatus = p_id_estatus, tipo_base = p_tipo_base, fecha_capturista = p_fecha_capturista,
+        capturista = NULLIF(p_capturista, 0)
+    WHERE id_captura = p_id_captura;
+END$$
+
+-- Reportes
+-- Filas comunes de los reportes de capturas: las capturas con fecha_captura en
+-- [p_fecha_inicio, p_fecha_fin], con nombres en lugar de ids; capturista y validador son los
+-- nombres completos de esos usuarios. Un filtro en NULL no se aplica: p_id_sucursales (sucursal
+-- del capturista), p_capturista, p_id_estatus; p_con_validador = 1 deja las que un validador tomó y
+-- p_procesadas = 1 las que procesó (fecha_validador puesta). producto_capturista y
+-- producto_validador son el último producto que cada uno registró para la captura.
+CREATE OR REPLACE PROCEDURE sp_reporte_capturas_filas(
+    IN p_fecha_inicio DATETIME, IN p_fecha_fin DATETIME, IN p_id_sucursales INT, IN p_capturista INT,
+    IN p_id_estatus INT, IN p_con_validador INT, IN p_procesadas INT)
+BEGIN
+    SELECT c.nombres, c.apellido_paterno, c.apellido_materno, c.fecha_nacimiento, c.rfc, c.correo,
+           c.celular, c.telefono_fijo, c.telefono_trabajo, ec.nombre AS estado_civil,
+           ge.nombre AS grado_estudios, c.lugar_nacimiento, c.calle, c.numero_exterior,
+           c.numero_interior, c.colonia, e.nombre AS estado, c.localidad, c.codigo_postal,
+           b.nombre AS banco, c.referencia_tdc, c.referencia_credito_hipotecario,
+           c.referencia_credito_auto, p.nombre AS producto, c.referencia,
+           CONCAT_WS(' ', uc.nombre, uc.apellido_paterno, uc.apellido_materno) AS capturista,
+           CONCAT_WS(' ', uv.nombre, uv.apellido_paterno, uv.apellido_materno) AS validador,
+           c.ingreso_mensual, c.referencia_dratarel, es.nombre AS estatus, c.folio_fico, c.tipo_base,
+           c.fecha_captura, c.fecha_sanitizacion, c.pendiente, c.comentarios,
+           al.nombre AS actividad_laboral, c.codigo_postal_laboral, c.dependientes_economicos,
+           c.fecha_capturista, c.fecha_validador, c.adicional, c.asistencia,
+           (SELECT pr.nombre FROM captura_productos cp JOIN productos pr ON pr.id_productos = cp.producto
+            WHERE cp.captura = c.id_captura AND cp.usuario = c.capturista
+            ORDER BY cp.fecha DESC LIMIT 1) AS producto_capturista,
+           (SELECT pr.nombre FROM captura_productos cp JOIN productos pr ON pr.id_productos = cp.producto
+            WHERE cp.captura = c.id_captura AND cp.usuario = c.validador
+            ORDER BY cp.fecha DESC LIMIT 1) AS producto_validador,
+           s.nombre_sucursal
+    FROM capturas c
+    LEFT JOIN usuarios uc ON uc.id_usuario = c.capturista
+    LEFT JOIN usuarios uv ON uv.id_usuario = c.validador
+    LEFT JOIN sucursales s ON s.id_sucursales = uc.id_sucursales
+    LEFT JOIN estado_civil ec ON ec.id_estado_civil = c.id_estado_civil
+    LEFT JOIN grado_estudios ge ON ge.id_grado_estudios = c.id_grado_estudios
+    LEFT JOIN estados e ON e.id_estados = c.id_estados
+    LEFT JOIN bancos b ON b.id_bancos = c.id_bancos
+    LEFT JOIN productos p ON p.id_productos = c.id_productos
+    LEFT JOIN estatus es ON es.id_estatus = c.id_estatus
+    LEFT JOIN actividades_laborales al ON al.id_actividad_laboral = c.id_actividad_laboral
+    WHERE c.fecha_captura BETWEEN p_fecha_inicio AND p_fecha_fin
+      AND (p_id_sucursales IS NULL OR uc.id_sucursales = p_id_sucursales)
+      AND (p_capturista IS NULL OR c.capturista = p_capturista)
+      AND (p_id_estatus IS NULL OR c.id_estatus = p_id_estatus)
+      AND (p_con_validador = 0 OR c.validador IS NOT NULL)
+      AND (p_procesadas = 0 OR c.fecha_validador IS NOT NULL)
+    ORDER BY c.fecha_captura, c.id_captura;
+END$$
+
+-- Las capturas de los capturistas de la sucursal.
+CREATE OR REPLACE PROCEDURE sp_reporte_captura_dratarel(IN p_fecha_inicio DATETIME, IN p_fecha_fin DATETIME, IN p_id_sucursales INT)
+BEGIN
+    CALL sp_reporte_capturas_filas(p_fecha_inicio, p_fecha_fin, p_id_sucursales, NULL, NULL, 0, 0);
+END$$
+
+-- Las capturas del capturista, de cualquier sucursal.
+CREATE OR REPLACE PROCEDURE sp_reporte_captura(IN p_fecha_inicio DATETIME, IN p_fecha_fin DATETIME, IN p_capturista INT)
+BEGIN
+    CALL sp_reporte_capturas_filas(p_fecha_inicio, p_fecha_fin, NULL, p_capturista, NULL, 0, 0);
+END$$
+
+-- Las capturas pendientes (estatus 1) de la sucursal.
+CREATE OR REPLACE PROCEDURE sp_reporte_pendientes(IN p_fecha_inicio DATETIME, IN p_fecha_fin DATETIME, IN p_id_sucursales INT)
+BEGIN
+    CALL sp_reporte_capturas_filas(p_fecha_inicio, p_fecha_fin, p_id_sucursales, NULL, 1, 0, 0);
+END$$
+
+-- De las pendientes de la sucursal, las que un validador ya tomó.
+CREATE OR REPLACE PROCEDURE sp_reporte_pendientes_ejecutivo(IN p_fecha_inicio DATETIME, IN p_fecha_fin DATETIME, IN p_id_sucursales INT)
+BEGIN
+    CALL sp_reporte_capturas_filas(p_fecha_inicio, p_fecha_fin, p_id_sucursales, NULL, 1, 1, 0);
+END$$
+
+-- Las capturas de la sucursal que un validador procesó (fecha_validador puesta).
+CREATE OR REPLACE PROCEDURE sp_reporte_procesadas(IN p_fecha_inicio DATETIME, IN p_fecha_fin DATETIME, IN p_id_sucursales INT)
+BEGIN
+    CALL sp_reporte_capturas_filas(p_fecha_inicio, p_fecha_fin, p_id_sucursales, NULL, NULL, 0, 1);
+END$$
+
+-- Las capturas aprobadas (estatus 3) de la sucursal.
+CREATE OR REPLACE PROCEDURE sp_reporte_aprobadas(IN p_fecha_inicio DATETIME, IN p_fecha_fin DATETIME, IN p_id_sucursales INT)
+BEGIN
+    CALL sp_reporte_capturas_filas(p_fecha_inicio, p_fecha_fin, p_id_sucursales, NULL, 3, 0, 0);
+END$$
+
+-- Minutos promedio de fecha_captura a fecha_capturista en las capturas de la sucursal en el rango;
+-- NULL si no hay ninguna.
+CREATE OR REPLACE PROCEDURE sp_promedio_autenticacion(IN p_fecha_inicio DATETIME, IN p_fecha_fin DATETIME, IN p_id_sucursales INT)
+BEGIN
+    SELECT AVG(TIMESTAMPDIFF(SECOND, c.fecha_captura, c.fecha_capturista)) / 60 AS promedio
+    FROM capturas c
+    JOIN usuarios u ON u.id_usuario = c.capturista
+    WHERE u.id_sucursales = p_id_sucursales
+      AND c.fecha_captura BETWEEN p_fecha_inicio AND p_fecha_fin;
+END$$
+
+-- Minutos promedio de fecha_capturista a fecha_validador en las aprobadas (estatus 3) de la
+-- sucursal en el rango; NULL si no hay ninguna.
+CREATE OR REPLACE PROCEDURE sp_promedio_aprobacion(IN p_fecha_inicio DATETIME, IN p_fecha_fin DATETIME, IN p_id_sucursales INT)
+BEGIN
+    SELECT AVG(TIMESTAMPDIFF(SECOND, c.fecha_capturista, c.fecha_validador)) / 60 AS promedio
+    FROM capturas c
+    JOIN usuarios u ON u.id_usuario = c.capturista
+    WHERE u.id_sucursales = p_id_sucursales
+      AND c.id_estatus = 3
+      AND c.fecha_captura BETWEEN p_fecha_inicio AND p_fecha_fin;
+END$$
+
+-- Conversiones: por cada captura de la sucursal en el rango, el último producto que registró su
+-- capturista y cuándo, y el último que registró su validador y cuándo.
+CREATE OR REPLACE PROCEDURE sp_reporte_captura_productos(IN p_fecha_inicio DATETIME, IN p_fecha_fin DATETIME, IN p_id_sucursales INT)
+BEGIN
+    SELECT c.folio_fico,
+           CONCAT_WS(' ', uc.nombre, uc.apellido_paterno, uc.apellido_materno) AS capturista,
+           pc.nombre AS producto_capturista, cpc.fecha AS fecha_capturista,
+           CONCAT_WS(' ', uv.nombre, uv.apellido_paterno, uv.apellido_materno) AS validador,
+           pv.nombre AS producto_validador, cpv.fecha AS fecha_validador,
+           es.nombre AS estatus, s.nombre_sucursal, c.tipo_base, c.referencia_dratarel
+    FROM capturas c
+    JOIN usuarios uc ON uc.id_usuario = c.capturista
+    JOIN sucursales s ON s.id_sucursales = uc.id_sucursales
+    LEFT JOIN usuarios uv ON uv.id_usuario = c.validador
+    LEFT JOIN estatus es ON es.id_estatus = c.id_estatus
+    LEFT JOIN captura_productos cpc ON cpc.id_captura_productos =
+        (SELECT cp.id_captura_productos FROM captura_productos cp
+         WHERE cp.captura = c.id_captura AND cp.usuario = c.capturista ORDER BY cp.fecha DESC LIMIT 1)
+    LEFT JOIN productos pc ON pc.id_productos = cpc.producto
+    LEFT JOIN captura_productos cpv ON cpv.id_captura_productos =
+        (SELECT cp.id_captura_productos FROM captura_productos cp
+         WHERE cp.captura = c.id_captura AND cp.usuario = c.validador ORDER BY cp.fecha DESC LIMIT 1)
+    LEFT JOIN productos pv ON pv.id_productos = cpv.producto
+    WHERE uc.id_sucursales = p_id_sucursales
+      AND c.fecha_captura BETWEEN p_fecha_inicio AND p_fecha_fin
+    ORDER BY c.fecha_captura, c.id_captura;
 END$$
 
 DELIMITER ;

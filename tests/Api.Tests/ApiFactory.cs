@@ -1,10 +1,14 @@
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Net.Http.Json;
+using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
 using Xunit;
@@ -24,6 +28,26 @@ namespace Api.Tests
             string token = JObject.Parse(await respuesta.Content.ReadAsStringAsync())["token"].ToString();
             cliente.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
             return cliente;
+        }
+
+        /// <summary>
+        /// Runs one SQL statement on the API's database, each property of valores as a parameter,
+        /// and answers the id that it inserted.
+        /// </summary>
+        public long EjecutaSql(string sql, object valores)
+        {
+            string cadena = Services.GetRequiredService<IConfiguration>().GetConnectionString("DefaultConnection");
+            using (MySqlConnection cn = new MySqlConnection(cadena))
+            {
+                cn.Open();
+                MySqlCommand cmd = new MySqlCommand(sql, cn);
+                foreach (PropertyInfo propiedad in valores.GetType().GetProperties())
+                {
+                    cmd.Parameters.AddWithValue("@" + propiedad.Name, propiedad.GetValue(valores));
+                }
+                cmd.ExecuteNonQuery();
+                return cmd.LastInsertedId;
+            }
         }
     }
 

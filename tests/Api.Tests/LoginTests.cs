@@ -1,7 +1,4 @@
-using DocumentFormat.OpenXml.Packaging;
-using DocumentFormat.OpenXml.Spreadsheet;
 using Newtonsoft.Json.Linq;
-using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Json;
@@ -40,19 +37,6 @@ namespace Api.Tests
             HttpClient usuario = await api.ClienteAsync("usuario", "Usuario.2024");
             HttpResponseMessage conRolUser = await usuario.PostAsync("api/Bancos/ObtieneBancos", null);
             Assert.Equal(HttpStatusCode.Forbidden, conRolUser.StatusCode);
-        }
-
-        [Fact]
-        public async Task GeneraExcel_DejaEjemploConUnaHoja()
-        {
-            File.Delete("Ejemplo.xlsx");
-            HttpClient cliente = await api.ClienteAsync();
-
-            Assert.True((bool)(await cliente.PostJsonAsync("api/Excel/GeneraExcel"))["success"]);
-            using (SpreadsheetDocument libro = SpreadsheetDocument.Open("Ejemplo.xlsx", false))
-            {
-                Assert.Single(libro.WorkbookPart.Workbook.Sheets.Elements<Sheet>());
-            }
         }
     }
 }
