@@ -27,8 +27,7 @@ namespace Api.Context
         }
 
         /// <summary>
-        /// Errors are logged and swallowed, so callers get whatever rows were read before the
-        /// failure, possibly none, and never an exception.
+        /// Errors are logged and rethrown, so callers get either every row or the exception.
         /// </summary>
         public List<ActividadLaboral> ObtieneActividadesLaborales()
         {
@@ -62,9 +61,10 @@ namespace Api.Context
                 catch (Exception ex)
                 {
                     log.RegistraLog("ActividadLaboralContext-ObtieneActividadesLaborales, Error: " + ex.Message, 3);
+                    throw;
                 }
 
-                // Returned after the catch, so it runs on both success and failure.
+                // Reached only when the read succeeded.
                 return actividades;
 
             }

@@ -7,7 +7,7 @@ using MySql.Data.MySqlClient;
 namespace Api.Context
 {
     /// <summary>
-    /// Reads the bank catalogue. It has the same connection handling and error swallowing as the
+    /// Reads the bank catalogue. It has the same connection handling and error rethrowing as the
     /// job-activity context.
     /// </summary>
     public class BancosContext
@@ -27,8 +27,7 @@ namespace Api.Context
         }
 
         /// <summary>
-        /// On any error the list holds only the rows read so far, and the failure is visible only
-        /// in the level-3 log.
+        /// Any error is written to the level-3 log and rethrown.
         /// </summary>
         public List<Bancos> ObtieneBancos()
         {
@@ -62,10 +61,10 @@ namespace Api.Context
                 catch (Exception ex)
                 {
                     log.RegistraLog("BancosContext-ObtieneBancos, Error: " + ex.Message, 3);
+                    throw;
                 }
 
-                // Returned on both success and failure, so an empty list can mean no banks or a
-                // failed read.
+                // Reached only when the read succeeded, so an empty list means no banks.
                 return bancos;
 
             }

@@ -103,7 +103,7 @@ namespace Api.Context
 
         /// <summary>
         /// Returns the records matching the indicator, type and capturista filters; on any error it
-        /// logs and returns whatever rows were read before the failure, possibly none.
+        /// logs and rethrows, so no partial list is returned.
         /// </summary>
         public List<Captura> ObtieneCapturasCapturistas(BusquedaCaptura busquedaCaptura)
         {
@@ -169,9 +169,8 @@ namespace Api.Context
                 }
                 catch (Exception ex)
                 {
-                    // Swallowing the exception means a partial list looks the same as a complete
-                    // one to the caller.
                     log.RegistraLog("CapturaContext-ObtieneCapturasCapturistas, Error: " + ex.Message, 3);
+                    throw;
                 }
                 return capturas;
             }
@@ -253,9 +252,8 @@ namespace Api.Context
                 }
                 catch (Exception ex)
                 {
-                    // The error is logged and swallowed, so the caller gets no sign that the
-                    // update did not happen.
                     log.RegistraLog("CapturaContext-ActualizaCaptura, Error: " + ex.Message, 3);
+                    throw;
                 }
             }
         }

@@ -27,8 +27,7 @@ namespace Api.Context
 
         /// <summary>
         /// Returns one entry per colonia for the given CP, each with its estado and municipio; only
-        /// those three fields are filled. On error it logs and returns the rows read so far,
-        /// possibly an empty list.
+        /// those three fields are filled. On error it logs and rethrows.
         /// </summary>
         public List<CodigoPostal> ObtieneCodigosPostales(CodigoPostal codigoPostal)
         {
@@ -59,9 +58,8 @@ namespace Api.Context
                 }
                 catch (Exception ex)
                 {
-                    // Errors never reach the caller, so an empty list can mean either no match or
-                    // a failure.
                     log.RegistraLog("CodigoPostalContext-ObtieneCodigosPostales, Error: " + ex.Message, 3);
+                    throw;
                 }
                 return cps;
             }

@@ -42,8 +42,7 @@ namespace Api.Context
                     {
                         while (reader.Read())
                         {
-                            // int.Parse throws on a null or non-numeric id, which stops the read;
-                            // the rows already added are still returned.
+                            // int.Parse throws on a null or non-numeric id, which stops the read.
                             estadosCivil.Add(new EstadoCivil
                             {
                                 Id = int.Parse(reader["id_estado_civil"].ToString()),
@@ -54,9 +53,10 @@ namespace Api.Context
                 }
                 catch (Exception ex)
                 {
-                    // Errors are logged rather than thrown, so callers always get a list, possibly
-                    // empty or partial.
+                    // Errors are logged and rethrown, so callers never get an empty or partial list
+                    // in place of a failure.
                     log.RegistraLog("EstadoCivilContext-ObtieneEstadoCivil, Error: " + ex.Message, 3);
+                    throw;
                 }
                 return estadosCivil;
             }

@@ -41,8 +41,7 @@ namespace Api.Context
                     {
                         while (reader.Read())
                         {
-                            // A null or non-numeric id_estados throws here and ends the loop;
-                            // earlier rows are kept.
+                            // A null or non-numeric id_estados throws here and ends the loop.
                             estados.Add(new Estados
                             {
                                 IdEstados = int.Parse(reader["id_estados"].ToString()),
@@ -53,9 +52,10 @@ namespace Api.Context
                 }
                 catch (Exception ex)
                 {
-                    // Errors are logged rather than thrown, so callers always get a list, possibly
-                    // empty or partial.
+                    // Errors are logged and rethrown, so callers never get an empty or partial list
+                    // in place of a failure.
                     log.RegistraLog("EstadosContext-ObtieneEstados, Error: " + ex.Message, 3);
+                    throw;
                 }
                 return estados;
             }

@@ -41,8 +41,7 @@ namespace Api.Context
                     {
                         while (reader.Read())
                         {
-                            // A null or non-numeric id_estatus throws here and ends the loop;
-                            // earlier rows are kept.
+                            // A null or non-numeric id_estatus throws here and ends the loop.
                             estatusList.Add(new Estatus
                             {
                                 IdEstatus = int.Parse(reader["id_estatus"].ToString()),
@@ -53,9 +52,10 @@ namespace Api.Context
                 }
                 catch (Exception ex)
                 {
-                    // Errors are logged rather than thrown, so callers always get a list, possibly
-                    // empty or partial.
+                    // Errors are logged and rethrown, so callers never get an empty or partial list
+                    // in place of a failure.
                     log.RegistraLog("EstatusContext-ObtieneEstatus, Error: " + ex.Message, 3);
+                    throw;
                 }
                 return estatusList;
             }

@@ -43,7 +43,7 @@ namespace Api.Context
                         while (reader.Read())
                         {
                             // A null or non-numeric id_grado_estudios throws here and ends the
-                            // loop; earlier rows are kept.
+                            // loop.
                             gradoEstudios.Add(new GradoEstudios
                             {
                                 Id = int.Parse(reader["id_grado_estudios"].ToString()),
@@ -54,9 +54,10 @@ namespace Api.Context
                 }
                 catch (Exception ex)
                 {
-                    // Errors are logged rather than thrown, so callers always get a list, possibly
-                    // empty or partial.
+                    // Errors are logged and rethrown, so callers never get an empty or partial list
+                    // in place of a failure.
                     log.RegistraLog("GradoEstudiosContext-ObtieneGradoEstudios, Error: " + ex.Message, 3);
+                    throw;
                 }
                 return gradoEstudios;
             }

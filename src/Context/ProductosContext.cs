@@ -55,9 +55,10 @@ namespace Api.Context
                 }
                 catch (Exception ex)
                 {
-                    // Errors are logged rather than thrown, so callers always get a list, possibly
-                    // empty or partial.
+                    // Errors are logged and rethrown, so callers never get an empty or partial list
+                    // in place of a failure.
                     log.RegistraLog("ProductosContext-ObtieneProductos, Error: " + ex.Message, 3);
+                    throw;
                 }
                 return productos;
             }

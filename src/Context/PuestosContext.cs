@@ -8,7 +8,7 @@ namespace Api.Context
 {
     /// <summary>
     /// Data access for job positions. Every method opens its own connection and logs failures
-    /// instead of throwing, so callers cannot tell a failure from an empty or successful result.
+    /// before rethrowing them, so callers can tell a failure from an empty or successful result.
     /// </summary>
     public class PuestosContext
     {
@@ -30,8 +30,8 @@ namespace Api.Context
         }
 
         /// <summary>
-        /// Returns an empty list when the procedure fails, and may return a partial list if a row
-        /// fails to parse mid-read.
+        /// Rethrows when the procedure fails or a row fails to parse mid-read, so no empty or
+        /// partial list stands in for a failure.
         /// </summary>
         public List<Api.Models.Puestos.Puestos> ObtienePuestos(Models.Puestos.Puestos puesto)
         {
@@ -66,6 +66,7 @@ namespace Api.Context
                 {
                     // Level 3 is used by every handler in these contexts.
                     log.RegistraLog("PuestosContext-ObtienePuestos, Error: " + e.Message, 3);
+                    throw;
                 }
                 // Returned inside the using block, so the connection is disposed after the list is
                 // handed back.
@@ -94,6 +95,7 @@ namespace Api.Context
                 catch (Exception e)
                 {
                     log.RegistraLog("PuestosContext-InsertaPuesto, Error: " + e.Message, 3);
+                    throw;
                 }
             }
         }
@@ -124,6 +126,7 @@ namespace Api.Context
                 catch (Exception e)
                 {
                     log.RegistraLog("PuestosContext-ActualizaPuesto, Error: " + e.Message, 3);
+                    throw;
                 }
             }
         }

@@ -8,7 +8,7 @@ using System.Data;
 namespace Api.Context
 {
     /// <summary>
-    /// Data access for referred candidates, with the same open-per-call, log-and-swallow pattern as
+    /// Data access for referred candidates, with the same open-per-call, log-and-rethrow pattern as
     /// the positions context.
     /// </summary>
     public class ReferidosContext
@@ -28,7 +28,7 @@ namespace Api.Context
         }
 
         /// <summary>
-        /// An empty list means either no matches or a failure; only the log tells them apart.
+        /// An empty list means no matches; a failure is logged and rethrown.
         /// </summary>
         public List<Api.Models.Referidos.Referidos> ObtieneReferidos(Models.Referidos.ReporteReferidos reporteReferidos)
         {
@@ -69,6 +69,7 @@ namespace Api.Context
                 catch (Exception e)
                 {
                     log.RegistraLog("ReferidosContext-ObtieneReferidos, Error: " + e.Message, 3);
+                    throw;
                 }
                 return referidos;
             }
@@ -106,6 +107,7 @@ namespace Api.Context
                 catch (Exception e)
                 {
                     log.RegistraLog("ReferidosContext-InsertaReferidos, Error: " + e.Message, 3);
+                    throw;
                 }
             }
         }

@@ -10,8 +10,8 @@ namespace Api.Context
     /// <summary>
     /// Runs the reporting stored procedures and maps their result rows into report models. Every
     /// public method opens its own connection, so an instance carries no open connection between
-    /// calls. Every method also catches all exceptions, logs them and returns whatever it has built
-    /// so far instead of throwing.
+    /// calls. Every method also catches all exceptions, logs them and rethrows them, so no partial
+    /// result is returned.
     /// </summary>
     public class ReportesContext
     {
@@ -39,7 +39,7 @@ namespace Api.Context
         /// <summary>
         /// Branch-filtered capture report from sp_reporte_captura_dratarel. The column mapping
         /// below must match the procedure's result set name for name: a missing column throws on
-        /// its indexer and ends the report at that row.
+        /// its indexer and ends the report with that error.
         /// </summary>
         public List<EstructuraReportes> ReporteCapturaDratarel(ParametrosReportes ParametrosReportes)
         {
@@ -55,8 +55,8 @@ namespace Api.Context
 
                 try
                 {
-                    // Open is inside the try block, so an unreachable server is logged and yields
-                    // an empty list instead of throwing.
+                    // Open is inside the try block, so an unreachable server is logged and then
+                    // thrown.
                     conn.Open();
                     cmd.Connection = conn;
 
@@ -137,10 +137,8 @@ namespace Api.Context
                     // Only ex.Message is logged, without the stack trace, so the failing column is
                     // known only if the message names it.
                     log.RegistraLog("ReportesContext-ReporteCapturaDratarel, Error: " + ex.Message, 3);
+                    throw;
                 }
-                // On any failure the list is still returned, holding only the rows added before
-                // the exception. Callers get an empty or cut-short report with no error flag; the
-                // only trace is the level-3 log entry.
                 return Reporteprincipal;
             }
         }
@@ -232,8 +230,8 @@ namespace Api.Context
                 }
                 catch (Exception ex)
                 {
-                    // Same partial-result rule: rows read before the failure are still returned.
                     log.RegistraLog("ReportesContext-ReporteCaptura, Error: " + ex.Message, 3);
+                    throw;
                 }
                 return Reporteprincipal;
             }
@@ -321,6 +319,7 @@ namespace Api.Context
                 catch (Exception ex)
                 {
                     log.RegistraLog("ReportesContext-ReportePendientes, Error: " + ex.Message, 3);
+                    throw;
                 }
                 return Reporteprincipal;
             }
@@ -408,6 +407,7 @@ namespace Api.Context
                 catch (Exception ex)
                 {
                     log.RegistraLog("ReportesContext-ReportePendientes, Error: " + ex.Message, 3);
+                    throw;
                 }
                 return Reporteprincipal;
             }
@@ -502,9 +502,9 @@ namespace Api.Context
                 }
                 catch (Exception ex)
                 {
-                    // Rows read before a failure, such as a bad ingreso_mensual, are returned
-                    // without the rest.
+                    // A failure, such as a bad ingreso_mensual, is logged and rethrown.
                     log.RegistraLog("ReportesContext-ReporteProcesadas, Error: " + ex.Message, 3);
+                    throw;
                 }
                 return Reporteprincipal;
             }
@@ -591,6 +591,7 @@ namespace Api.Context
                 catch (Exception ex)
                 {
                     log.RegistraLog("ReportesContext-ReporteAprobadas, Error: " + ex.Message, 3);
+                    throw;
                 }
                 return Reporteprincipal;
             }
@@ -627,14 +628,15 @@ namespace Api.Context
                     using (MySqlDataAdapter da = new MySqlDataAdapter(cmd))
                     {
                         // Fill works on the already open connection and leaves it open, so the
-                        // using block on conn still owns closing it. If Fill fails partway, dt
-                        // keeps whatever rows and columns it had loaded and is returned as is.
+                        // using block on conn still owns closing it. If Fill fails partway, the
+                        // error is logged and rethrown.
                         da.Fill(dt);
                     }
                 }
                 catch (Exception ex)
                 {
                     log.RegistraLog("ReportesContext-ReporteCapturaDratarelTable, Error: " + ex.Message, 3);
+                    throw;
                 }
 
                 // Unlike the list reports, the table copies the procedure's columns exactly as
@@ -674,8 +676,8 @@ namespace Api.Context
                     cmd.Parameters["@p_id_sucursales"].Direction = ParameterDirection.Input;
                     
 
-                    // A missing promedio column throws on its indexer. The error is logged and the
-                    // method returns respuesta unchanged.
+                    // A missing promedio column throws on its indexer. The error is logged and
+                    // rethrown.
                     using (MySqlDataReader rdr = cmd.ExecuteReader())
                     {
                         while (rdr.Read())
@@ -692,6 +694,7 @@ namespace Api.Context
                 catch (Exception ex)
                 {
                     log.RegistraLog("ReportesContext-PromedioAutenticacion, Error: " + ex.Message, 3);
+                    throw;
                 }
 
                 return respuesta;
@@ -731,16 +734,15 @@ namespace Api.Context
                         {
                             // Same last-row-wins rule as the authentication average. NULL becomes
                             // 0, and text that Double.Parse cannot read throws into the catch
-                            // below, leaving respuesta as it stood before that row.
+                            // below.
                             respuesta.Promedio = string.IsNullOrEmpty(rdr["promedio"].ToString()) ? 0 : Double.Parse(rdr["promedio"].ToString());
                         }
                     }
                 }
                 catch (Exception ex)
                 {
-                    // On failure the caller gets respuesta as it stood, which cannot be told apart
-                    // from a real result.
                     log.RegistraLog("ReportesContext-PromedioAprobacion, Error: " + ex.Message, 3);
+                    throw;
                 }
 
                 return respuesta;
@@ -801,8 +803,8 @@ namespace Api.Context
                 }
                 catch (Exception ex)
                 {
-                    // Rows built before the failure are still returned.
                     log.RegistraLog("ReportesContext-ReporteConversiones, Error: " + ex.Message, 3);
+                    throw;
                 }
 
                 // The list is returned from inside the using block, and the connection is disposed

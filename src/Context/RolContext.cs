@@ -14,8 +14,7 @@ namespace Api.Context
     {
         public string ConnectionString { get; set; }
         /// <summary>
-        /// Failures are written here with level 3 instead of being thrown, so callers cannot tell a
-        /// failed call from an empty or default result.
+        /// Failures are written here with level 3 and then rethrown to the caller.
         /// </summary>
         public Log log = new Log();
 
@@ -30,8 +29,8 @@ namespace Api.Context
         }
         
         /// <summary>
-        /// Returns the screen links stored for roles.IdRol. On any error, including a null
-        /// argument, the list holds whatever rows were read before the failure, often none.
+        /// Returns the screen links stored for roles.IdRol. Any error, including a null argument,
+        /// is logged and rethrown.
         /// </summary>
         public List<RolVistas> ObtieneVistasPorRol(Api.Models.Roles.Roles roles)
         {
@@ -54,8 +53,7 @@ namespace Api.Context
                         while (dr.Read())
                         {
                             // int.Parse on the text form means a NULL id_rol or id_vista throws
-                            // FormatException, which ends the loop and returns the rows read so
-                            // far.
+                            // FormatException, which ends the loop.
                             rolVistas.Add(new RolVistas()
                             {
                                 IdRol = int.Parse(dr["id_rol"].ToString()),
@@ -67,6 +65,7 @@ namespace Api.Context
                 catch (System.Exception e)
                 {
                     log.RegistraLog("RolContext-ObtieneVistasPorRol, Error: " + e.Message, 3);
+                    throw;
                 }
                 return rolVistas;
             }
@@ -108,14 +107,14 @@ namespace Api.Context
                 catch (System.Exception e)
                 {
                     log.RegistraLog("RolContext-ObtieneRoles, Error: " + e.Message, 3);
+                    throw;
                 }
                 return roles;
             }
         }
 
         /// <summary>
-        /// Returns the id the procedure reports for the new role. 0 means no row came back or the
-        /// call failed.
+        /// Returns the id the procedure reports for the new role. 0 means no row came back.
         /// </summary>
         public int InsertaRol(Api.Models.Roles.Roles roles)
         {
@@ -143,6 +142,7 @@ namespace Api.Context
                 catch (System.Exception e)
                 {
                     log.RegistraLog("RolContext-InsertaRol, Error: " + e.Message, 3);
+                    throw;
                 }
                 return id_rol;
             }
@@ -150,7 +150,7 @@ namespace Api.Context
 
         /// <summary>
         /// Links one screen to one role. Whether a repeated pair is rejected or ignored is up to
-        /// sp_inserta_rol_vista; any error is only logged.
+        /// sp_inserta_rol_vista; any error is logged and rethrown.
         /// </summary>
         public void InsertaRolVista(RolVistas rolVistas)
         {
@@ -172,6 +172,7 @@ namespace Api.Context
                 catch (System.Exception e)
                 {
                     log.RegistraLog("RolContext-InsertaRolVista, Error: " + e.Message, 3);
+                    throw;
                 }
             }
         }
@@ -200,6 +201,7 @@ namespace Api.Context
                 catch (System.Exception e)
                 {
                     log.RegistraLog("RolContext-EliminaRolVista, Error: " + e.Message, 3);
+                    throw;
                 }
             }
         }
@@ -230,6 +232,7 @@ namespace Api.Context
                 catch (System.Exception e)
                 {
                     log.RegistraLog("RolContext-ActualizaRol, Error: " + e.Message, 3);
+                    throw;
                 }
             }
         }

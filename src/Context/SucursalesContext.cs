@@ -7,7 +7,7 @@ namespace Api.Context
 {
     /// <summary>
     /// Data access for branches. It follows the same rule as the other contexts: one connection per
-    /// call, errors logged and not thrown.
+    /// call, errors logged and rethrown.
     /// </summary>
     public class SucursalesContext
     {
@@ -25,8 +25,7 @@ namespace Api.Context
         }
 
         /// <summary>
-        /// Returns every branch. On error the list is empty or holds only the rows read before a
-        /// failed parse.
+        /// Returns every branch. An error, such as a failed parse, is logged and rethrown.
         /// </summary>
         public List<Api.Models.Sucursales.Sucursales> ObtieneSucursales()
         {
@@ -55,6 +54,7 @@ namespace Api.Context
                 catch (System.Exception e)
                 {
                     log.RegistraLog("SucursalesContext-ObtieneSucursales, Error: " + e.Message, 3);
+                    throw;
                 }
                 return sucursales;
             }
@@ -81,6 +81,7 @@ namespace Api.Context
                 catch (System.Exception e)
                 {
                     log.RegistraLog("SucursalesContext-InsertaSucursal, Error: " + e.Message, 3);
+                    throw;
                 }
             }
         }
@@ -109,6 +110,7 @@ namespace Api.Context
                 catch (System.Exception e)
                 {
                     log.RegistraLog("SucursalesContext-ActualizaSucursal, Error: " + e.Message, 3);
+                    throw;
                 }
             }
         }

@@ -9,7 +9,7 @@ namespace Api.Context
 {
     /// <summary>
     /// Data access for staff accounts: sign-in, listing, insert, update, unlock and active check.
-    /// Every failure is logged at level 3 and swallowed.
+    /// Every failure is logged at level 3 and rethrown.
     /// </summary>
     public class UsuarioContext
     {
@@ -35,7 +35,7 @@ namespace Api.Context
         {
             ResultadoLogin resultadoLogin = new ResultadoLogin();
             // The try here wraps the connection as well, so a failure to create or open it is also
-            // logged, not thrown.
+            // logged before it is rethrown.
             try
             {
                 CryptoSecurity cryptoSecurity = new CryptoSecurity();
@@ -52,8 +52,8 @@ namespace Api.Context
                     cmd.Parameters["@p_clave"].Direction = ParameterDirection.Input;
                     using (MySqlDataReader dr = cmd.ExecuteReader())
                     {
-                        // Fields come from the last row returned. With no rows, or after an error,
-                        // the result keeps its default values.
+                        // Fields come from the last row returned. With no rows the result keeps its
+                        // default values.
                         while (dr.Read())
                         {
                             // This parse runs first, so a NULL resultado throws before Mensaje or
@@ -71,6 +71,7 @@ namespace Api.Context
             catch (System.Exception e)
             {
                 log.RegistraLog("UsuarioContext-Login, Error: " + e.Message, 3);
+                throw;
             }
             return resultadoLogin;
         }
@@ -98,7 +99,7 @@ namespace Api.Context
                         while (dr.Read())
                         {
                             // Any NULL numeric column (id_puesto, id_rol, id_sucursales) throws at
-                            // that row and ends the list early.
+                            // that row.
                             usuarios.Add(new Api.Models.Usuarios.Usuarios()
                             {
                                 IdUsuario = int.Parse(dr["id_usuario"].ToString()),
@@ -118,6 +119,7 @@ namespace Api.Context
                 catch (System.Exception e)
                 {
                     log.RegistraLog("UsuarioContext-ObtieneUsuarios, Error: " + e.Message, 3);
+                    throw;
                 }
                 return usuarios;
             }
@@ -162,6 +164,7 @@ namespace Api.Context
                 catch (System.Exception e)
                 {
                     log.RegistraLog("UsuarioContext-InsertaUsuario, Error: " + e.Message, 3);
+                    throw;
                 }
             }
         }
@@ -209,13 +212,14 @@ namespace Api.Context
                 catch (System.Exception e)
                 {
                     log.RegistraLog("UsuarioContext-ActualizaUsuario, Error: " + e.Message, 3);
+                    throw;
                 }
             }
         }
 
         /// <summary>
-        /// Clears the lock for IdUsuario through sp_desbloquea_usuario. Any error is logged and the
-        /// caller is not told.
+        /// Clears the lock for IdUsuario through sp_desbloquea_usuario. Any error is logged and
+        /// rethrown.
         /// </summary>
         public void Desbloquea(Api.Models.Usuarios.Usuarios usuarios)
         {
@@ -236,12 +240,13 @@ namespace Api.Context
             catch (System.Exception e)
             {
                 log.RegistraLog("UsuarioContext-Desbloquea, Error: " + e.Message, 3);
+                throw;
             }
         }
 
         /// <summary>
-        /// Returns false when no row comes back or the call fails, the same as for an inactive
-        /// user.
+        /// Returns false when no row comes back, the same as for an inactive user; a failed call
+        /// is rethrown.
         /// </summary>
         public bool UsuarioActivo(Api.Models.Usuarios.Usuarios usuario)
         {
@@ -268,6 +273,7 @@ namespace Api.Context
                 catch (System.Exception e)
                 {
                     log.RegistraLog("UsuarioContext-UsuarioActivo, Error: " + e.Message, 3);
+                    throw;
                 }
                 return activo;
             }

@@ -25,8 +25,7 @@ namespace Api.Context
         }
 
         /// <summary>
-        /// Lists every screen. On error the list is empty or holds only the rows read before the
-        /// failure.
+        /// Lists every screen. An error is logged and rethrown.
         /// </summary>
         public List<Vistas> ObtieneVistas()
         {
@@ -55,6 +54,7 @@ namespace Api.Context
                 catch (System.Exception e)
                 {
                     log.RegistraLog("VistasContext-ObtieneVistas, Error: " + e.Message, 3);
+                    throw;
                 }
                 return vistas;
             }

@@ -25,7 +25,7 @@ namespace Api.Controllers
         }
 
         /// <summary>
-        /// Returns success whenever the service call returns.
+        /// Returns success when the service call returns, and a 500 when the send fails.
         /// </summary>
         [HttpPost("SendEmailTrabajo")]
         public async Task<ActionResult> SendEmailTrabajo([FromBody] Trabajo trabajo)
@@ -33,8 +33,6 @@ namespace Api.Controllers
             ActionResult response;
             try
             {
-                // The service catches its own send failures, so a failed send still reaches the
-                // 200 response.
                 await mailService.SendEmailTrabajoAsync(trabajo);
                 response = new ContentResult()
                 {
@@ -62,7 +60,6 @@ namespace Api.Controllers
             ActionResult response;
             try
             {
-                // As with the job mail, a failed send inside the service still returns 200.
                 await mailService.SendEmailContactoAsync(contacto);
                 response = new ContentResult()
                 {

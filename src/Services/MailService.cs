@@ -24,9 +24,8 @@ namespace Api.Services
         }
 
         /// <summary>
-        /// Any failure while building, connecting or sending is caught and written to the console,
-        /// so the returned task completes normally and the caller cannot tell whether the mail was
-        /// sent.
+        /// Any failure while building, connecting or sending is written to the console and
+        /// rethrown, so the returned task faults and the caller knows the mail was not sent.
         /// </summary>
         public async Task SendEmailTrabajoAsync(Trabajo trabajo)
         {
@@ -78,6 +77,7 @@ namespace Api.Services
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+                throw;
             }
         }
 
@@ -124,6 +124,7 @@ namespace Api.Services
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+                throw;
             }
         }
     }

@@ -27,6 +27,7 @@ namespace Api.Tests
 
             JArray sucursales = (JArray)(await cliente.PostJsonAsync("api/Sucursales/ObtieneSucursales"))["sucursales"];
             Assert.Equal(nombre, (string)sucursales.Single(s => (int)s["IdSucursales"] == id)["NombreSucursal"]);
+            await cliente.PostFallaAsync("api/Sucursales/InsertaSucursal", new { });
         }
 
         [Fact]
@@ -44,6 +45,8 @@ namespace Api.Tests
             Assert.False((bool)puesto["Activo"]);
             JArray todos = (JArray)(await cliente.PostJsonAsync("api/Puestos/ObtienePuestos", new { IdPuesto = 0 }))["Datos"];
             Assert.True(todos.Count >= 2);
+            await cliente.PostFallaAsync("api/Puestos/InsertaPuesto", new { });
+            await cliente.PostFallaAsync("api/Puestos/ActualizaPuesto", new { IdPuesto = id, Activo = true });
         }
 
         [Fact]
@@ -62,6 +65,7 @@ namespace Api.Tests
             JToken cambiado = todos.Single(r => (int)r["IdRol"] == folio);
             Assert.Equal(rol + " cambiado", (string)cambiado["Rol"]);
             Assert.False((bool)cambiado["Activo"]);
+            await cliente.PostFallaAsync("api/Roles/InsertaRol", new { });
         }
 
         [Fact]

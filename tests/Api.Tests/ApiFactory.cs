@@ -69,5 +69,15 @@ namespace Api.Tests
             Assert.True(respuesta.StatusCode == HttpStatusCode.OK, ruta + ": " + (int)respuesta.StatusCode + " " + texto);
             return JObject.Parse(texto);
         }
+
+        /// <summary>
+        /// Posts the body as JSON and checks that the API answers 500.
+        /// </summary>
+        public static async Task PostFallaAsync(this HttpClient cliente, string ruta, object cuerpo)
+        {
+            StringContent contenido = new StringContent(JsonConvert.SerializeObject(cuerpo), Encoding.UTF8, "application/json");
+            HttpResponseMessage respuesta = await cliente.PostAsync(ruta, contenido);
+            Assert.Equal(HttpStatusCode.InternalServerError, respuesta.StatusCode);
+        }
     }
 }

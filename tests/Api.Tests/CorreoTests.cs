@@ -1,9 +1,11 @@
+using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using MimeKit;
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -76,6 +78,16 @@ namespace Api.Tests
             {
                 Assert.Contains(campo, mensaje.HtmlBody);
             }
+        }
+
+        [Fact]
+        public async Task Correos_FallanCuandoElServidorRechazaLaClave()
+        {
+            using WebApplicationFactory<Startup> conOtraClave = api.WithWebHostBuilder(b => b.ConfigureServices(s => s.PostConfigure<Settings.MailSettings>(m => m.Password = "otra")));
+            HttpClient cliente = conOtraClave.CreateClient();
+
+            await cliente.PostFallaAsync("api/Correo/SendEmailTrabajo", new { Nombre = "Ana" });
+            await cliente.PostFallaAsync("api/Correo/SendEmailContacto", new { Nombre = "Luis" });
         }
     }
 }

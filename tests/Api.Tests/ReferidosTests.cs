@@ -38,6 +38,7 @@ namespace Api.Tests
             Assert.Equal("5512345678", (string)referido["Celular"]);
             Assert.Empty(await ReferidosAsync(cliente, "2021/01/01 00:00:00", "2021/12/31 23:59:59", idSucursales));
             Assert.Empty(await ReferidosAsync(cliente, hoy + " 00:00:00", hoy + " 23:59:59", otraSucursal));
+            await cliente.PostFallaAsync("api/Referidos/InsertaReferidos", new { Nombres = nombres, ApellidoPaterno = "Paterno", Celular = "5512345678" });
         }
 
         private static async Task<JArray> ReferidosAsync(HttpClient cliente, string inicio, string fin, int idSucursales)

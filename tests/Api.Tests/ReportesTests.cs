@@ -90,6 +90,14 @@ namespace Api.Tests
         }
 
         [Fact]
+        public async Task Reporte_ConUnaFechaQueNoExiste_Falla()
+        {
+            HttpClient cliente = await api.ClienteAsync();
+
+            await cliente.PostFallaAsync("api/Reportes/ReporteCapturaDratarel", new { FechaInicio = "2030/02/30 00:00:00", FechaFin = Fin, IdSucursales = 1 });
+        }
+
+        [Fact]
         public async Task ReporteProcesadas_DaNombresEnLugarDeIds()
         {
             Escenario escenario = await CreaEscenarioAsync();

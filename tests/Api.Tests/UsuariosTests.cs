@@ -44,6 +44,12 @@ namespace Api.Tests
             Assert.Equal("Otro", (string)cambio["Nombre"]);
             Assert.Equal(2, (int)(await EntraAsync(cliente, usuario, "Clave.2024"))["Resultado"]);
             Assert.Equal(1, (int)(await EntraAsync(cliente, usuario, "Nueva.2024"))["Resultado"]);
+
+            cambio["Clave"] = "Nueva.2024";
+            await cliente.PostFallaAsync("api/Usuario/InsertaUsuario", cambio);
+            cambio["Usuario"] = Datos.Unico("u");
+            await Datos.CreaUsuarioAsync(cliente, idSucursales, (string)cambio["Usuario"]);
+            await cliente.PostFallaAsync("api/Usuario/ActualizaUsuario", cambio);
         }
 
         [Fact]
