@@ -43,7 +43,7 @@ namespace Api.Context
                     command.Connection = connection;
                     // This is the stored procedure's name, run with CommandType.StoredProcedure
                     // and no parameters.
-                    command.CommandText = $"sp_obtiene_actividades_laborales";
+                    command.CommandText = "sp_obtiene_actividades_laborales";
                     command.CommandType = System.Data.CommandType.StoredProcedure;
 
                     using (var reader = command.ExecuteReader())

@@ -42,7 +42,7 @@ namespace Api.Context
 
                     command.Connection = connection;
                     // Stored procedure called with no parameters.
-                    command.CommandText = $"sp_obtiene_bancos";
+                    command.CommandText = "sp_obtiene_bancos";
                     command.CommandType = System.Data.CommandType.StoredProcedure;
 
                     using (var reader = command.ExecuteReader())

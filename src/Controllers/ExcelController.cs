@@ -114,27 +114,27 @@ namespace Api.Controllers
                     WorkbookStylesPart workbookStylesPart = wbp.AddNewPart<WorkbookStylesPart>();
                     workbookStylesPart.Stylesheet = new Stylesheet();
                     workbookStylesPart.Stylesheet.Fonts = new Fonts();
-                    workbookStylesPart.Stylesheet.Fonts.Count = (uint)1U;
+                    workbookStylesPart.Stylesheet.Fonts.Count = 1U;
                     workbookStylesPart.Stylesheet.Fonts.AppendChild(new Font());
                     workbookStylesPart.Stylesheet.Fills = new Fills();
 
                     PatternFill patternFillColor = new PatternFill() { PatternType = PatternValues.Solid };
                     // Rgb takes eight hex digits in ARGB order, alpha first.
                     patternFillColor.ForegroundColor = new ForegroundColor { Rgb = HexBinaryValue.FromString("FFFF0000") };
-                    patternFillColor.BackgroundColor = new BackgroundColor { Indexed = (uint)64U };
+                    patternFillColor.BackgroundColor = new BackgroundColor { Indexed = 64U };
                     // Fills 0 and 1 stay None and Gray125, the two entries spreadsheet readers
                     // reserve, so the custom solid fill sits at index 2.
                     workbookStylesPart.Stylesheet.Fills.AppendChild(new Fill { PatternFill = new PatternFill() { PatternType = PatternValues.None } });
                     workbookStylesPart.Stylesheet.Fills.AppendChild(new Fill { PatternFill = new PatternFill() { PatternType = PatternValues.Gray125 } });
                     workbookStylesPart.Stylesheet.Fills.AppendChild(new Fill { PatternFill = patternFillColor });
-                    workbookStylesPart.Stylesheet.Fills.Count = (uint)3;
+                    workbookStylesPart.Stylesheet.Fills.Count = 3U;
 
                     workbookStylesPart.Stylesheet.Borders = new Borders();
-                    workbookStylesPart.Stylesheet.Borders.Count = (uint)1;
+                    workbookStylesPart.Stylesheet.Borders.Count = 1U;
                     workbookStylesPart.Stylesheet.Borders.AppendChild(new Border());
 
                     workbookStylesPart.Stylesheet.CellStyleFormats = new CellStyleFormats();
-                    workbookStylesPart.Stylesheet.CellStyleFormats.Count = (uint)1;
+                    workbookStylesPart.Stylesheet.CellStyleFormats.Count = 1U;
                     workbookStylesPart.Stylesheet.CellStyleFormats.AppendChild(new CellFormat());
 
                     workbookStylesPart.Stylesheet.CellFormats = new CellFormats();
@@ -153,7 +153,7 @@ namespace Api.Controllers
                     cellFormat.AppendChild(new Alignment() { Horizontal = HorizontalAlignmentValues.Center });
 
 
-                    workbookStylesPart.Stylesheet.CellFormats.Count = (uint)2;
+                    workbookStylesPart.Stylesheet.CellFormats.Count = 2U;
 
                     workbookStylesPart.Stylesheet.Save();
 
