@@ -753,7 +753,7 @@ namespace Api.Context
         /// Product conversion report. It takes ParametrosConversiones but uses only its date range
         /// and IdSucursales, and it calls sp_reporte_captura_productos.
         /// </summary>
-        public List<RespuestaConversiones> ReporteConversiones(ParametrosConversiones ParametrosReportes)
+        public List<RespuestaConversiones> ReporteConversiones(ParametrosConversiones ParametrosConversiones)
         {
             List<RespuestaConversiones> Respuesta = new List<RespuestaConversiones>();
 
@@ -770,11 +770,11 @@ namespace Api.Context
                     // every column read below.
                     cmd.CommandText = "sp_reporte_captura_productos";
                     cmd.CommandType = CommandType.StoredProcedure;
-                    cmd.Parameters.AddWithValue("@p_fecha_inicio", ParametrosReportes.FechaInicio);
+                    cmd.Parameters.AddWithValue("@p_fecha_inicio", ParametrosConversiones.FechaInicio);
                     cmd.Parameters["@p_fecha_inicio"].Direction = ParameterDirection.Input;
-                    cmd.Parameters.AddWithValue("@p_fecha_fin", ParametrosReportes.FechaFin);
+                    cmd.Parameters.AddWithValue("@p_fecha_fin", ParametrosConversiones.FechaFin);
                     cmd.Parameters["@p_fecha_fin"].Direction = ParameterDirection.Input;
-                    cmd.Parameters.AddWithValue("@p_id_sucursales", ParametrosReportes.IdSucursales);
+                    cmd.Parameters.AddWithValue("@p_id_sucursales", ParametrosConversiones.IdSucursales);
                     cmd.Parameters["@p_id_sucursales"].Direction = ParameterDirection.Input;
 
                     using (MySqlDataReader rdr = cmd.ExecuteReader())

@@ -272,14 +272,14 @@ namespace Api.Controllers
         [Route("ReporteConversiones")]
         [HttpPost]
         [Authorize(Policy = "Admin")]
-        public ActionResult ReporteConversiones(ParametrosConversiones ParametrosReportes)
+        public ActionResult ReporteConversiones(ParametrosConversiones ParametrosConversiones)
         {
             Log log = new Log();
             ReportesContext reportesContext = HttpContext.RequestServices.GetService(typeof(ReportesContext)) as ReportesContext;
             try
             {
                 // The result is a list of RespuestaConversiones rather than EstructuraReportes.
-                List<RespuestaConversiones> _Respuesta_Reporte = reportesContext.ReporteConversiones(ParametrosReportes);
+                List<RespuestaConversiones> _Respuesta_Reporte = reportesContext.ReporteConversiones(ParametrosConversiones);
                 return new ContentResult()
                 {
                     Content = JsonConvert.SerializeObject(new { Datos = _Respuesta_Reporte }),
